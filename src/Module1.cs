@@ -1,0 +1,150 @@
+using System;
+using System.Runtime.InteropServices;
+using System.Security;
+using System.Windows.Forms;
+
+internal partial class Module1
+{
+    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.StdCall, SetLastError = true), SuppressUnmanagedCodeSecurity]
+    public unsafe static extern uint FT_SetDataCharacteristics(void* handle, byte wordLength, byte stopBits, byte parity);
+    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.StdCall, SetLastError = true), SuppressUnmanagedCodeSecurity]
+    public unsafe static extern int CloseHandle(void* handle);
+    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.StdCall, SetLastError = true), SuppressUnmanagedCodeSecurity]
+    public unsafe static extern int ReleaseMutex(void* mutex);
+    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.StdCall, SetLastError = true), SuppressUnmanagedCodeSecurity]
+    public unsafe static extern void* OpenEventW(uint desiredAccess, int inheritHandle, char* name);
+    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.StdCall, SetLastError = true), SuppressUnmanagedCodeSecurity]
+    public unsafe static extern uint FT_Close(void* handle);
+    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.StdCall, SetLastError = true), SuppressUnmanagedCodeSecurity]
+    public unsafe static extern uint FT_OpenEx(void* argument, uint flags, void** handle);
+    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.StdCall, SetLastError = true), SuppressUnmanagedCodeSecurity]
+    public unsafe static extern uint FT_SetTimeouts(void* handle, uint readTimeout, uint writeTimeout);
+    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.StdCall, SetLastError = true), SuppressUnmanagedCodeSecurity]
+    public unsafe static extern uint FT_Read(void* handle, void* buffer, uint bytesToRead, uint* bytesReturned);
+    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.StdCall, SetLastError = true), SuppressUnmanagedCodeSecurity]
+    public unsafe static extern uint FT_Write(void* handle, void* buffer, uint bytesToWrite, uint* bytesWritten);
+    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.StdCall, SetLastError = true), SuppressUnmanagedCodeSecurity]
+    public unsafe static extern uint FT_GetQueueStatus(void* handle, uint* bytesInQueue);
+    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.StdCall, SetLastError = true), SuppressUnmanagedCodeSecurity]
+    public unsafe static extern uint FT_SetFlowControl(void* handle, ushort flowControl, byte xon, byte xoff);
+    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.StdCall, SetLastError = true), SuppressUnmanagedCodeSecurity]
+    public unsafe static extern uint FT_SetBaudRate(void* handle, uint baudRate);
+    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.StdCall, SetLastError = true), SuppressUnmanagedCodeSecurity]
+    public unsafe static extern uint FT_ListDevices(void* argument1, void* argument2, uint flags);
+    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.StdCall, SetLastError = true), SuppressUnmanagedCodeSecurity]
+    public unsafe static extern int SetEvent(void* eventHandle);
+    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.StdCall, SetLastError = true), SuppressUnmanagedCodeSecurity]
+    public unsafe static extern uint WaitForSingleObject(void* handle, uint milliseconds);
+    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.StdCall, SetLastError = true), SuppressUnmanagedCodeSecurity]
+    public unsafe static extern uint FT_CreateDeviceInfoList(uint* numberOfDevices);
+    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.StdCall, SetLastError = true), SuppressUnmanagedCodeSecurity]
+    public unsafe static extern void* CreateMutexW(_SECURITY_ATTRIBUTES* attributes, int initialOwner, char* name);
+    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.StdCall, SetLastError = true), SuppressUnmanagedCodeSecurity]
+    public unsafe static extern void* CreateEventW(_SECURITY_ATTRIBUTES* attributes, int manualReset, int initialState, char* name);
+    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true), SuppressUnmanagedCodeSecurity]
+    public unsafe static extern int fclose(_iobuf* stream);
+    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true), SuppressUnmanagedCodeSecurity]
+    public unsafe static extern _iobuf* fopen(sbyte* fileName, sbyte* mode);
+    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true), SuppressUnmanagedCodeSecurity]
+    public unsafe static extern int @remove(sbyte* fileName);
+    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.StdCall, SetLastError = true), SuppressUnmanagedCodeSecurity]
+    public static extern void Sleep(uint milliseconds);
+
+    /// <summary>
+    /// 16384 doubles, or 128 KiB of unmanaged memory, allocated by AllocateDoubles.
+    /// </summary>
+    internal static unsafe void AllocateAxisX()
+    {
+        osaX = AllocateDoubles(16384);
+    }
+
+    internal static unsafe void AllocateAxisY()
+    {
+        osaY = AllocateDoubles(16384);
+    }
+
+    [STAThread]
+    internal static int main(string[] args)
+    {
+        int num = 0;
+        Application.EnableVisualStyles();
+        Application.SetCompatibleTextRenderingDefault(false);
+        Application.Run(new FTDI_NEXYS3.Form1());
+        num = 0;
+        return num;
+    }
+
+    internal static double abs(double _X)
+    {
+        double num = Math.Abs(_X);
+        return num;
+    }
+
+    /// <summary>
+    /// Integer exponent only. Code in this file uses it for exact powers of ten rather than
+    /// Math.Pow.
+    /// </summary>
+    internal static double pow(double _X, int _Y)
+    {
+        double num = IntegerPower(_X, _Y);
+        return num;
+    }
+
+    /// <summary>
+    /// Square-and-multiply over the bits of |_Y|, taking the reciprocal for negative exponents. For
+    /// example, 10^-3 multiplies 10 and 100 to get 1000, then returns 0.001. _Y of 0 returns 1.
+    /// </summary>
+    internal static double IntegerPower(double _X, int _Y)
+    {
+        uint exponent;
+        if (_Y >= 0)
+        {
+            exponent = (uint)_Y;
+        }
+        else
+        {
+            // For int.MinValue, negation overflows back to int.MinValue, whose uint cast is still
+            // 2^31, so the magnitude is kept.
+            exponent = (uint)(-_Y);
+        }
+        double product = 1.0;
+        while (true)
+        {
+            if ((exponent & 1u) != 0u)
+            {
+                product = product * _X;
+            }
+            exponent = exponent >> 1;
+            if (exponent == 0u)
+            {
+                break;
+            }
+            _X = _X * _X;
+        }
+        double result;
+        if (_Y < 0)
+        {
+            result = 1.0 / product;
+        }
+        else
+        {
+            result = product;
+        }
+        return result;
+    }
+
+    /// <summary>
+    /// Returns unmanaged, uninitialised memory that the garbage collector does not track. Every
+    /// pointer must be released exactly once with FreeDoubles. count * 8 is computed in int
+    /// arithmetic.
+    /// </summary>
+    private static unsafe double* AllocateDoubles(int count)
+    {
+        return (double*)Marshal.AllocHGlobal(count * sizeof(double)).ToPointer();
+    }
+
+    private static unsafe void FreeDoubles(double* buffer)
+    {
+        Marshal.FreeHGlobal(new IntPtr(buffer));
+    }
+}
