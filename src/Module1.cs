@@ -3,51 +3,72 @@ using System.Runtime.InteropServices;
 using System.Security;
 using System.Windows.Forms;
 
+/* C runtime FILE, used only through pointers */
+[StructLayout(LayoutKind.Sequential)]
+public struct _iobuf
+{
+}
+
+[StructLayout(LayoutKind.Sequential)]
+public unsafe struct _SECURITY_ATTRIBUTES
+{
+    public uint nLength;
+    public void* lpSecurityDescriptor;
+    public int bInheritHandle;
+}
+
 internal partial class Module1
 {
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.StdCall, SetLastError = true), SuppressUnmanagedCodeSecurity]
+    /// <summary>
+    /// Measured values: X, the first series and the second series, 16384 doubles each.
+    /// </summary>
+    internal static unsafe double* osaX;
+    internal static unsafe double* osaY;
+    internal static unsafe double* osaY2;
+
+    [DllImport("ftd2xx.dll", EntryPoint = "FT_SetDataCharacteristics", CallingConvention = CallingConvention.StdCall, SetLastError = true), SuppressUnmanagedCodeSecurity]
     public unsafe static extern uint FT_SetDataCharacteristics(void* handle, byte wordLength, byte stopBits, byte parity);
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.StdCall, SetLastError = true), SuppressUnmanagedCodeSecurity]
+    [DllImport("kernel32.dll", EntryPoint = "CloseHandle", CallingConvention = CallingConvention.StdCall, SetLastError = true), SuppressUnmanagedCodeSecurity]
     public unsafe static extern int CloseHandle(void* handle);
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.StdCall, SetLastError = true), SuppressUnmanagedCodeSecurity]
+    [DllImport("kernel32.dll", EntryPoint = "ReleaseMutex", CallingConvention = CallingConvention.StdCall, SetLastError = true), SuppressUnmanagedCodeSecurity]
     public unsafe static extern int ReleaseMutex(void* mutex);
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.StdCall, SetLastError = true), SuppressUnmanagedCodeSecurity]
+    [DllImport("kernel32.dll", EntryPoint = "OpenEventW", CallingConvention = CallingConvention.StdCall, SetLastError = true), SuppressUnmanagedCodeSecurity]
     public unsafe static extern void* OpenEventW(uint desiredAccess, int inheritHandle, char* name);
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.StdCall, SetLastError = true), SuppressUnmanagedCodeSecurity]
+    [DllImport("ftd2xx.dll", EntryPoint = "FT_Close", CallingConvention = CallingConvention.StdCall, SetLastError = true), SuppressUnmanagedCodeSecurity]
     public unsafe static extern uint FT_Close(void* handle);
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.StdCall, SetLastError = true), SuppressUnmanagedCodeSecurity]
+    [DllImport("ftd2xx.dll", EntryPoint = "FT_OpenEx", CallingConvention = CallingConvention.StdCall, SetLastError = true), SuppressUnmanagedCodeSecurity]
     public unsafe static extern uint FT_OpenEx(void* argument, uint flags, void** handle);
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.StdCall, SetLastError = true), SuppressUnmanagedCodeSecurity]
+    [DllImport("ftd2xx.dll", EntryPoint = "FT_SetTimeouts", CallingConvention = CallingConvention.StdCall, SetLastError = true), SuppressUnmanagedCodeSecurity]
     public unsafe static extern uint FT_SetTimeouts(void* handle, uint readTimeout, uint writeTimeout);
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.StdCall, SetLastError = true), SuppressUnmanagedCodeSecurity]
+    [DllImport("ftd2xx.dll", EntryPoint = "FT_Read", CallingConvention = CallingConvention.StdCall, SetLastError = true), SuppressUnmanagedCodeSecurity]
     public unsafe static extern uint FT_Read(void* handle, void* buffer, uint bytesToRead, uint* bytesReturned);
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.StdCall, SetLastError = true), SuppressUnmanagedCodeSecurity]
+    [DllImport("ftd2xx.dll", EntryPoint = "FT_Write", CallingConvention = CallingConvention.StdCall, SetLastError = true), SuppressUnmanagedCodeSecurity]
     public unsafe static extern uint FT_Write(void* handle, void* buffer, uint bytesToWrite, uint* bytesWritten);
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.StdCall, SetLastError = true), SuppressUnmanagedCodeSecurity]
+    [DllImport("ftd2xx.dll", EntryPoint = "FT_GetQueueStatus", CallingConvention = CallingConvention.StdCall, SetLastError = true), SuppressUnmanagedCodeSecurity]
     public unsafe static extern uint FT_GetQueueStatus(void* handle, uint* bytesInQueue);
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.StdCall, SetLastError = true), SuppressUnmanagedCodeSecurity]
+    [DllImport("ftd2xx.dll", EntryPoint = "FT_SetFlowControl", CallingConvention = CallingConvention.StdCall, SetLastError = true), SuppressUnmanagedCodeSecurity]
     public unsafe static extern uint FT_SetFlowControl(void* handle, ushort flowControl, byte xon, byte xoff);
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.StdCall, SetLastError = true), SuppressUnmanagedCodeSecurity]
+    [DllImport("ftd2xx.dll", EntryPoint = "FT_SetBaudRate", CallingConvention = CallingConvention.StdCall, SetLastError = true), SuppressUnmanagedCodeSecurity]
     public unsafe static extern uint FT_SetBaudRate(void* handle, uint baudRate);
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.StdCall, SetLastError = true), SuppressUnmanagedCodeSecurity]
+    [DllImport("ftd2xx.dll", EntryPoint = "FT_ListDevices", CallingConvention = CallingConvention.StdCall, SetLastError = true), SuppressUnmanagedCodeSecurity]
     public unsafe static extern uint FT_ListDevices(void* argument1, void* argument2, uint flags);
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.StdCall, SetLastError = true), SuppressUnmanagedCodeSecurity]
+    [DllImport("kernel32.dll", EntryPoint = "SetEvent", CallingConvention = CallingConvention.StdCall, SetLastError = true), SuppressUnmanagedCodeSecurity]
     public unsafe static extern int SetEvent(void* eventHandle);
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.StdCall, SetLastError = true), SuppressUnmanagedCodeSecurity]
+    [DllImport("kernel32.dll", EntryPoint = "WaitForSingleObject", CallingConvention = CallingConvention.StdCall, SetLastError = true), SuppressUnmanagedCodeSecurity]
     public unsafe static extern uint WaitForSingleObject(void* handle, uint milliseconds);
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.StdCall, SetLastError = true), SuppressUnmanagedCodeSecurity]
+    [DllImport("ftd2xx.dll", EntryPoint = "FT_CreateDeviceInfoList", CallingConvention = CallingConvention.StdCall, SetLastError = true), SuppressUnmanagedCodeSecurity]
     public unsafe static extern uint FT_CreateDeviceInfoList(uint* numberOfDevices);
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.StdCall, SetLastError = true), SuppressUnmanagedCodeSecurity]
+    [DllImport("kernel32.dll", EntryPoint = "CreateMutexW", CallingConvention = CallingConvention.StdCall, SetLastError = true), SuppressUnmanagedCodeSecurity]
     public unsafe static extern void* CreateMutexW(_SECURITY_ATTRIBUTES* attributes, int initialOwner, char* name);
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.StdCall, SetLastError = true), SuppressUnmanagedCodeSecurity]
+    [DllImport("kernel32.dll", EntryPoint = "CreateEventW", CallingConvention = CallingConvention.StdCall, SetLastError = true), SuppressUnmanagedCodeSecurity]
     public unsafe static extern void* CreateEventW(_SECURITY_ATTRIBUTES* attributes, int manualReset, int initialState, char* name);
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true), SuppressUnmanagedCodeSecurity]
+    [DllImport("msvcrt.dll", EntryPoint = "fclose", CallingConvention = CallingConvention.Cdecl, SetLastError = true), SuppressUnmanagedCodeSecurity]
     public unsafe static extern int fclose(_iobuf* stream);
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true), SuppressUnmanagedCodeSecurity]
+    [DllImport("msvcrt.dll", EntryPoint = "fopen", CallingConvention = CallingConvention.Cdecl, SetLastError = true), SuppressUnmanagedCodeSecurity]
     public unsafe static extern _iobuf* fopen(sbyte* fileName, sbyte* mode);
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true), SuppressUnmanagedCodeSecurity]
+    [DllImport("msvcrt.dll", EntryPoint = "remove", CallingConvention = CallingConvention.Cdecl, SetLastError = true), SuppressUnmanagedCodeSecurity]
     public unsafe static extern int @remove(sbyte* fileName);
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.StdCall, SetLastError = true), SuppressUnmanagedCodeSecurity]
+    [DllImport("kernel32.dll", EntryPoint = "Sleep", CallingConvention = CallingConvention.StdCall, SetLastError = true), SuppressUnmanagedCodeSecurity]
     public static extern void Sleep(uint milliseconds);
 
     /// <summary>
@@ -61,6 +82,11 @@ internal partial class Module1
     internal static unsafe void AllocateAxisY()
     {
         osaY = AllocateDoubles(16384);
+    }
+
+    internal static unsafe void AllocateAxisY2()
+    {
+        osaY2 = AllocateDoubles(16384);
     }
 
     [STAThread]

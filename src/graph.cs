@@ -254,6 +254,65 @@ internal partial class Module1
     }
 
     /// <summary>
+    /// Stores axis line index as x1, y1, x2, y2 at index * 4 of axes.
+    /// </summary>
+    internal static unsafe void DrawAxes(graphComplex* graph, int index, double x1, double y1, double x2, double y2)
+    {
+        StoreLine(graph->axes + index * 4, x1, y1, x2, y2);
+    }
+
+    internal static unsafe void DrawVerticalGrid(graphComplex* graph, int index, double x1, double y1, double x2, double y2)
+    {
+        StoreLine(graph->grid_v + index * 4, x1, y1, x2, y2);
+    }
+
+    internal static unsafe void DrawHorizontalGrid(graphComplex* graph, int index, double x1, double y1, double x2, double y2)
+    {
+        StoreLine(graph->grid_h + index * 4, x1, y1, x2, y2);
+    }
+
+    /// <summary>
+    /// Stores the marker line in the four doubles of marker.
+    /// </summary>
+    internal static unsafe void DrawMarker(graphComplex* graph, double x1, double y1, double x2, double y2)
+    {
+        StoreLine(graph->marker, x1, y1, x2, y2);
+    }
+
+    /// <summary>
+    /// Stores X label index as value, x, y at index * 3 of desc_x.
+    /// </summary>
+    internal static unsafe void DrawHorizontalDesc(graphComplex* graph, int index, double value, double x, double y)
+    {
+        StoreDesc(graph->desc_x + index * 3, value, x, y);
+    }
+
+    internal static unsafe void DrawVerticalDesc(graphComplex* graph, int index, double value, double x, double y)
+    {
+        StoreDesc(graph->desc_y + index * 3, value, x, y);
+    }
+
+    internal static unsafe void DrawSecondVerticalDesc(graphComplex* graph, int index, double value, double x, double y)
+    {
+        StoreDesc(graph->desc_y2 + index * 3, value, x, y);
+    }
+
+    private static unsafe void StoreLine(double* line, double x1, double y1, double x2, double y2)
+    {
+        line[0] = x1;
+        line[1] = y1;
+        line[2] = x2;
+        line[3] = y2;
+    }
+
+    private static unsafe void StoreDesc(double* desc, double value, double x, double y)
+    {
+        desc[0] = value;
+        desc[1] = x;
+        desc[2] = y;
+    }
+
+    /// <summary>
     /// Builds a linear graph from one series. horizontalValues must be sorted ascending with
     /// numPoints &gt;= 1, because only the first and last elements set the X extent.
     /// </summary>
@@ -743,7 +802,7 @@ internal partial class Module1
         graph->order_v = CalculateExponential(graph, graph->yrange);
         graph->rangelower = calculateBoundary(graph, graph->xmin, graph->order_h);
         graph->rangeupper = calculateUpperBoundary(graph, graph->xmax, graph->order_h);
-        graph->rangelower2 = calculateUpperBoundary(graph, graph->ymin, graph->order_v);
+        graph->rangelower2 = calculateBoundary(graph, graph->ymin, graph->order_v);
         graph->rangeupper2 = calculateUpperBoundary(graph, graph->ymax, graph->order_v);
         graph->step1 = Math.Ceiling(graph->xrange / Math.Pow(10, graph->order_h)) * Math.Pow(10, graph->order_h - 1);
         graph->step2 = Math.Ceiling(graph->yrange / Math.Pow(10, graph->order_v)) * Math.Pow(10, graph->order_v - 1);

@@ -1,0 +1,7 @@
+/* Stand-in for kernel32.dll's Sleep, the one kernel32 function the program's jobs call. */
+#include <unistd.h>
+
+void Sleep(unsigned milliseconds)
+{
+    usleep(milliseconds * 1000u);
+}
