@@ -56,8 +56,8 @@ public unsafe struct graphComplex
     public double* grid_h;
     public double* grid_v;
     /// <summary>
-    /// Allocated only by the overloads that take a middle frequency, and not released by
-    /// destroyData.
+    /// Allocated only by the overloads that take a middle frequency, released by destroyData and
+    /// null while unset.
     /// </summary>
     public double* marker;
     public int desc_x_count;
@@ -108,9 +108,10 @@ public unsafe struct graphComplex
 internal partial class Module1
 {
     /// <summary>
-    /// Sets counts to zero and margins to their defaults without touching the pointers. Run one of
-    /// the overloads before the first Calculate* so that destroyData sees zero counts and frees
-    /// nothing uninitialised. The same pointer is returned so calls can be chained.
+    /// Sets counts to zero, the marker to null and margins to their defaults without touching the
+    /// other pointers. Run one of the overloads before the first Calculate* so that destroyData
+    /// sees zero counts and a null marker and frees nothing uninitialised. The same pointer is
+    /// returned so calls can be chained.
     /// </summary>
     internal static unsafe graphComplex* initializeGraph(graphComplex* graph)
     {
@@ -131,6 +132,7 @@ internal partial class Module1
         graph->grid_v_count = 0;
         graph->desc_y_count = 0;
         graph->desc_y2_count = 0;
+        graph->marker = null;
         return graph;
     }
 
@@ -157,6 +159,7 @@ internal partial class Module1
         graph->grid_v_count = 0;
         graph->desc_y_count = 0;
         graph->desc_y2_count = 0;
+        graph->marker = null;
         return graph;
     }
 
@@ -165,8 +168,8 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Frees every label, axis and gridline buffer that a Calculate* method allocated, then zeroes
-    /// the counts. Zeroing the counts means a second call frees nothing twice. Each Calculate*
+    /// Frees every label, axis, gridline and marker buffer that a Calculate* method allocated, then
+    /// zeroes the counts and the marker. Zeroing them means a second call frees nothing twice. Each Calculate*
     /// calls this first, because it relies on the previous counts before they are overwritten.
     /// </summary>
     internal static unsafe void destroyData(graphComplex* graph)
@@ -201,6 +204,11 @@ internal partial class Module1
         {
             FreeDoubles(graph->grid_v);
             graph->grid_v_count = 0;
+        }
+        if (graph->marker != null)
+        {
+            FreeDoubles(graph->marker);
+            graph->marker = null;
         }
     }
 
@@ -239,6 +247,11 @@ internal partial class Module1
         {
             FreeDoubles(localGraphAttributes->grid_v);
             localGraphAttributes->grid_v_count = 0;
+        }
+        if (localGraphAttributes->marker != null)
+        {
+            FreeDoubles(localGraphAttributes->marker);
+            localGraphAttributes->marker = null;
         }
     }
 
@@ -332,10 +345,11 @@ internal partial class Module1
         graph->rangeupper = calculateUpperBoundary(graph, graph->xmax, graph->order_h);
         graph->rangelower2 = calculateBoundary(graph, graph->ymin, graph->order_v);
         graph->rangeupper2 = calculateUpperBoundary(graph, graph->ymax, graph->order_v);
-        // The step is the range's leading digit rounded up, times one tenth of its order, which
-        // gives roughly ten divisions. For example, a range of 4000 gives a step of 400.
-        graph->step1 = Math.Ceiling(graph->xrange / Math.Pow(10, graph->order_h)) * Math.Pow(10, graph->order_h - 1);
-        graph->step2 = Math.Ceiling(graph->yrange / Math.Pow(10, graph->order_v)) * Math.Pow(10, graph->order_v - 1);
+        // The step is the range's leading digit rounded up (at least 1, so a flat series or a
+        // single point still gets a step), times one tenth of its order, which gives roughly ten
+        // divisions. For example, a range of 4000 gives a step of 400.
+        graph->step1 = Math.Max(Math.Ceiling(graph->xrange / Math.Pow(10, graph->order_h)), 1) * Math.Pow(10, graph->order_h - 1);
+        graph->step2 = Math.Max(Math.Ceiling(graph->yrange / Math.Pow(10, graph->order_v)), 1) * Math.Pow(10, graph->order_v - 1);
 
         graph->axes_count = 2;
         // Four doubles per axis line, matching the four coordinates passed to DrawAxes.
@@ -406,8 +420,8 @@ internal partial class Module1
         graph->rangeupper = calculateUpperBoundary(graph, graph->xmax, graph->order_h);
         graph->rangelower2 = calculateBoundary(graph, graph->ymin, graph->order_v);
         graph->rangeupper2 = calculateUpperBoundary(graph, graph->ymax, graph->order_v);
-        graph->step1 = Math.Ceiling(graph->xrange / Math.Pow(10, graph->order_h)) * Math.Pow(10, graph->order_h - 1);
-        graph->step2 = Math.Ceiling(graph->yrange / Math.Pow(10, graph->order_v)) * Math.Pow(10, graph->order_v - 1);
+        graph->step1 = Math.Max(Math.Ceiling(graph->xrange / Math.Pow(10, graph->order_h)), 1) * Math.Pow(10, graph->order_h - 1);
+        graph->step2 = Math.Max(Math.Ceiling(graph->yrange / Math.Pow(10, graph->order_v)), 1) * Math.Pow(10, graph->order_v - 1);
 
         graph->axes_count = 2;
         graph->axes = AllocateDoubles(graph->axes_count * 4);
@@ -476,7 +490,7 @@ internal partial class Module1
         {
             graph->rangeupper2 = graph->rangeupper2 * 10d;
         }
-        graph->step1 = Math.Ceiling(graph->xrange / Math.Pow(10, graph->order_h)) * Math.Pow(10, graph->order_h - 1);
+        graph->step1 = Math.Max(Math.Ceiling(graph->xrange / Math.Pow(10, graph->order_h)), 1) * Math.Pow(10, graph->order_h - 1);
 
         // With the example above, decadeStart is -2 and decadeEnd is 3, giving 5 decades.
         int decadeStart = CalculateExponential(graph, graph->ymin);
@@ -592,7 +606,7 @@ internal partial class Module1
         {
             graph->rangeupper2 = graph->rangeupper2 * 10d;
         }
-        graph->step1 = Math.Ceiling(graph->xrange / Math.Pow(10, graph->order_h)) * Math.Pow(10, graph->order_h - 1);
+        graph->step1 = Math.Max(Math.Ceiling(graph->xrange / Math.Pow(10, graph->order_h)), 1) * Math.Pow(10, graph->order_h - 1);
 
         int decadeStart = CalculateExponential(graph, graph->rangelower2);
         int decadeEnd = CalculateExponential(graph, graph->rangeupper2);
@@ -707,7 +721,7 @@ internal partial class Module1
         {
             graph->rangeupper2 = graph->rangeupper2 * 10d;
         }
-        graph->step1 = Math.Ceiling(graph->xrange / Math.Pow(10, graph->order_h)) * Math.Pow(10, graph->order_h - 1);
+        graph->step1 = Math.Max(Math.Ceiling(graph->xrange / Math.Pow(10, graph->order_h)), 1) * Math.Pow(10, graph->order_h - 1);
 
         int decadeStart = CalculateExponential(graph, graph->ymin);
         int decadeEnd = CalculateExponential(graph, graph->ymax) + 1;
@@ -804,8 +818,8 @@ internal partial class Module1
         graph->rangeupper = calculateUpperBoundary(graph, graph->xmax, graph->order_h);
         graph->rangelower2 = calculateBoundary(graph, graph->ymin, graph->order_v);
         graph->rangeupper2 = calculateUpperBoundary(graph, graph->ymax, graph->order_v);
-        graph->step1 = Math.Ceiling(graph->xrange / Math.Pow(10, graph->order_h)) * Math.Pow(10, graph->order_h - 1);
-        graph->step2 = Math.Ceiling(graph->yrange / Math.Pow(10, graph->order_v)) * Math.Pow(10, graph->order_v - 1);
+        graph->step1 = Math.Max(Math.Ceiling(graph->xrange / Math.Pow(10, graph->order_h)), 1) * Math.Pow(10, graph->order_h - 1);
+        graph->step2 = Math.Max(Math.Ceiling(graph->yrange / Math.Pow(10, graph->order_v)), 1) * Math.Pow(10, graph->order_v - 1);
 
         graph->axes_count = 2;
         graph->axes = AllocateDoubles(graph->axes_count * 4);
@@ -866,8 +880,8 @@ internal partial class Module1
         // Bottom gridline is labelled 0 regardless of the data minimum.
         graph->rangelower2 = 0d;
         graph->rangeupper2 = calculateUpperBoundary(graph, graph->ymax, graph->order_v);
-        graph->step1 = Math.Ceiling(graph->xrange / Math.Pow(10, graph->order_h)) * Math.Pow(10, graph->order_h - 1);
-        graph->step2 = Math.Ceiling(graph->yrange / Math.Pow(10, graph->order_v)) * Math.Pow(10, graph->order_v - 1);
+        graph->step1 = Math.Max(Math.Ceiling(graph->xrange / Math.Pow(10, graph->order_h)), 1) * Math.Pow(10, graph->order_h - 1);
+        graph->step2 = Math.Max(Math.Ceiling(graph->yrange / Math.Pow(10, graph->order_v)), 1) * Math.Pow(10, graph->order_v - 1);
 
         graph->axes_count = 2;
         graph->axes = AllocateDoubles(graph->axes_count * 4);
@@ -938,9 +952,9 @@ internal partial class Module1
         graph->rangeupper2 = calculateUpperBoundary(graph, graph->ymax, graph->order_v);
         graph->rangelower3 = calculateBoundary(graph, graph->ymin2, graph->order_v2);
         graph->rangeupper3 = calculateUpperBoundary(graph, graph->ymax2, graph->order_v2);
-        graph->step1 = Math.Ceiling(graph->xrange / Math.Pow(10, graph->order_h)) * Math.Pow(10, graph->order_h - 1);
-        graph->step2 = Math.Ceiling(graph->yrange / Math.Pow(10, graph->order_v)) * Math.Pow(10, graph->order_v - 1);
-        graph->step3 = Math.Ceiling(graph->yrange2 / Math.Pow(10, graph->order_v2)) * Math.Pow(10, graph->order_v2 - 1);
+        graph->step1 = Math.Max(Math.Ceiling(graph->xrange / Math.Pow(10, graph->order_h)), 1) * Math.Pow(10, graph->order_h - 1);
+        graph->step2 = Math.Max(Math.Ceiling(graph->yrange / Math.Pow(10, graph->order_v)), 1) * Math.Pow(10, graph->order_v - 1);
+        graph->step3 = Math.Max(Math.Ceiling(graph->yrange2 / Math.Pow(10, graph->order_v2)), 1) * Math.Pow(10, graph->order_v2 - 1);
 
         graph->axes_count = 3;
         graph->axes = AllocateDoubles(graph->axes_count * 4);
@@ -1005,6 +1019,7 @@ internal partial class Module1
         brush = new SolidBrush(Color.Blue);
         RectangleF ellipse = new RectangleF((float)(x - 3d), (float)(y - 3d), 6f, 6f);
         g.FillEllipse(brush, ellipse);
+        brush.Dispose();
     }
 
     /// <summary>
@@ -1026,6 +1041,8 @@ internal partial class Module1
         {
             g.FillEllipse(brush2, ellipse);
         }
+        brush1.Dispose();
+        brush2.Dispose();
     }
 
     /// <summary>
@@ -1055,7 +1072,7 @@ internal partial class Module1
                 *number = Math.Floor(*number);
             }
         }
-        else if (digit < -5)
+        else if (digit <= -5)
         {
             *number = Math.Floor(*number);
         }
@@ -1231,6 +1248,8 @@ internal partial class Module1
         Rectangle clearInnerBorder = new Rectangle(1, 1, width - 3, height - 3);
         g.FillRectangle(clearBrush, clearBorder);
         g.DrawRectangle(clearPen, clearInnerBorder);
+        clearBrush.Dispose();
+        clearPen.Dispose();
         g.Flush();
     }
 }

@@ -288,6 +288,8 @@ namespace FTDI_NEXYS3
             {
                 DrawStoredLine(g, axisPen, graph->axes + i * 4);
             }
+            gridPen.Dispose();
+            axisPen.Dispose();
             for (i = 0; i < graph->desc_x_count; i++)
             {
                 DrawStoredDesc(g, graph->desc_x + i * 3);
@@ -303,7 +305,9 @@ namespace FTDI_NEXYS3
             }
             if (graphKind == KIND_LOG_MARKER || graphKind == KIND_FROM_ZERO_MARKER)
             {
-                DrawStoredLine(g, new Pen(Color.Green, 2), graph->marker);
+                Pen markerPen = new Pen(Color.Green, 2);
+                DrawStoredLine(g, markerPen, graph->marker);
+                markerPen.Dispose();
             }
 
             bool logKind = graphKind == KIND_LOG || graphKind == KIND_LOG_MARKER || graphKind == KIND_LOG_CLAMPED;

@@ -55,6 +55,22 @@ public unsafe class GraphTests
     }
 
     [Fact]
+    public void Linear_gives_a_flat_series_and_a_single_point_a_grid()
+    {
+        graphComplex graph = NewGraph();
+        double[] flat = { 5, 5, 5, 5, 5 };
+        fixed (double* x = X, y = flat)
+        {
+            Module1.CalculateGraph(&graph, x, y, 5);
+            Assert.Equal(0.1, graph.step2, 12);
+            Assert.Equal(2, graph.grid_h_count);
+            Module1.CalculateGraph(&graph, x, y, 1);
+        }
+        Assert.Equal(0.1, graph.step1, 12);
+        Assert.InRange(graph.grid_v_count, 2, 3);
+    }
+
+    [Fact]
     public void Linear_two_series_share_one_scale_over_both()
     {
         graphComplex graph = NewGraph();
