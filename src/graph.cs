@@ -169,8 +169,9 @@ internal partial class Module1
 
     /// <summary>
     /// Frees every label, axis, gridline and marker buffer that a Calculate* method allocated, then
-    /// zeroes the counts and the marker. Zeroing them means a second call frees nothing twice. Each Calculate*
-    /// calls this first, because it relies on the previous counts before they are overwritten.
+    /// zeroes the counts and the marker. Zeroing them means a second call frees nothing twice.
+    /// Each Calculate* calls this first, because it relies on the previous counts before they are
+    /// overwritten.
     /// </summary>
     internal static unsafe void destroyData(graphComplex* graph)
     {
