@@ -92,18 +92,15 @@ internal partial class Module1
     [STAThread]
     internal static int main(string[] args)
     {
-        int num = 0;
         Application.EnableVisualStyles();
         Application.SetCompatibleTextRenderingDefault(false);
         Application.Run(new FTDI_NEXYS3.Form1());
-        num = 0;
-        return num;
+        return 0;
     }
 
     internal static double abs(double _X)
     {
-        double num = Math.Abs(_X);
-        return num;
+        return Math.Abs(_X);
     }
 
     /// <summary>
@@ -112,8 +109,7 @@ internal partial class Module1
     /// </summary>
     internal static double pow(double _X, int _Y)
     {
-        double num = IntegerPower(_X, _Y);
-        return num;
+        return IntegerPower(_X, _Y);
     }
 
     /// <summary>
@@ -147,16 +143,11 @@ internal partial class Module1
             }
             _X = _X * _X;
         }
-        double result;
         if (_Y < 0)
         {
-            result = 1.0 / product;
+            return 1.0 / product;
         }
-        else
-        {
-            result = product;
-        }
-        return result;
+        return product;
     }
 
     /// <summary>

@@ -1016,8 +1016,7 @@ internal partial class Module1
     /// </summary>
     internal static void Measure(Graphics g, double x, double y)
     {
-        SolidBrush brush = null;
-        brush = new SolidBrush(Color.Blue);
+        SolidBrush brush = new SolidBrush(Color.Blue);
         RectangleF ellipse = new RectangleF((float)(x - 3d), (float)(y - 3d), 6f, 6f);
         g.FillEllipse(brush, ellipse);
         brush.Dispose();
@@ -1029,10 +1028,8 @@ internal partial class Module1
     /// </summary>
     internal static void Measure(Graphics g, double x, double y, int color)
     {
-        SolidBrush brush1 = null;
-        SolidBrush brush2 = null;
-        brush1 = new SolidBrush(Color.DarkRed);
-        brush2 = new SolidBrush(Color.DarkBlue);
+        SolidBrush brush1 = new SolidBrush(Color.DarkRed);
+        SolidBrush brush2 = new SolidBrush(Color.DarkBlue);
         RectangleF ellipse = new RectangleF((float)(x - 3d), (float)(y - 3d), 6f, 6f);
         if (color == 0)
         {
@@ -1055,7 +1052,6 @@ internal partial class Module1
     {
         int digit;
         int order = CalculateExponential(graph, *number);
-        digit = 0;
         order = order * -1 + 1;
         *number = *number * pow(10d, order);
         // For negative numbers the C# remainder is negative. For example, -34.7 gives digit -7,
@@ -1183,7 +1179,6 @@ internal partial class Module1
         int counter;
         rozsah = Math.Abs(rozsah);
         counter = 0;
-        int returnValue;
         if (rozsah >= 1)
         {
             while (rozsah / 10 >= 1)
@@ -1191,11 +1186,11 @@ internal partial class Module1
                 rozsah = rozsah / 10;
                 counter = counter + 1;
             }
-            returnValue = counter;
+            return counter;
         }
         else if (rozsah == 0)
         {
-            returnValue = 0;
+            return 0;
         }
         else
         {
@@ -1206,9 +1201,8 @@ internal partial class Module1
                 rozsah = rozsah * 10;
                 counter = counter - 1;
             }
-            returnValue = counter;
+            return counter;
         }
-        return returnValue;
     }
 
     /// <summary>
@@ -1218,9 +1212,7 @@ internal partial class Module1
     internal static unsafe double calculateBoundary(graphComplex* graph, double min, int rad)
     {
         rad = rad - 1;
-        double temp = min / pow(10d, rad);
-        double returnVal = Math.Floor(temp) * pow(10d, rad) - pow(10d, rad);
-        return returnVal;
+        return Math.Floor(min / pow(10d, rad)) * pow(10d, rad) - pow(10d, rad);
     }
 
     /// <summary>
@@ -1230,9 +1222,7 @@ internal partial class Module1
     internal static unsafe double calculateUpperBoundary(graphComplex* graph, double max, int rad)
     {
         rad = rad - 1;
-        double temp = max / pow(10d, rad);
-        double returnVal = Math.Floor(temp) * pow(10d, rad) + pow(10d, rad);
-        return returnVal;
+        return Math.Floor(max / pow(10d, rad)) * pow(10d, rad) + pow(10d, rad);
     }
 
     /// <summary>
@@ -1241,10 +1231,8 @@ internal partial class Module1
     /// </summary>
     internal static void ClearBackgroundGraph(Graphics g, int width, int height)
     {
-        SolidBrush clearBrush = null;
-        Pen clearPen = null;
-        clearBrush = new SolidBrush(Color.White);
-        clearPen = new Pen(Color.Black, 3);
+        SolidBrush clearBrush = new SolidBrush(Color.White);
+        Pen clearPen = new Pen(Color.Black, 3);
         Rectangle clearBorder = new Rectangle(0, 0, width, height);
         Rectangle clearInnerBorder = new Rectangle(1, 1, width - 3, height - 3);
         g.FillRectangle(clearBrush, clearBorder);
