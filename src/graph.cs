@@ -126,10 +126,7 @@ internal partial class Module1
         graph->margin_top = 40;
         graph->margin_bottom = 30;
         graph->graph_refresh = 0;
-        graph->axes_count = 0;
-        graph->grid_h_count = 0;
         graph->desc_x_count = 0;
-        graph->grid_v_count = 0;
         graph->desc_y_count = 0;
         graph->desc_y2_count = 0;
         graph->marker = null;
@@ -153,10 +150,7 @@ internal partial class Module1
         graph->margin_top = 40;
         graph->margin_bottom = 30;
         graph->graph_refresh = 0;
-        graph->axes_count = 0;
-        graph->grid_h_count = 0;
         graph->desc_x_count = 0;
-        graph->grid_v_count = 0;
         graph->desc_y_count = 0;
         graph->desc_y2_count = 0;
         graph->marker = null;
