@@ -639,7 +639,7 @@ internal partial class Module1
 
         // The marker uses the same mapping as the X gridlines. A frequency outside the padded X
         // bounds lands outside the plot area.
-        double markerX = (float)((middleFrequency - graph->rangelower) * scaleX + graph->margin_left);
+        double markerX = (middleFrequency - graph->rangelower) * scaleX + graph->margin_left;
         // Four doubles for one line, matching the coordinates passed to DrawMarker.
         graph->marker = AllocateDoubles(4);
         DrawMarker(graph, markerX, graph->margin_top, markerX, graph->height - graph->margin_bottom);
@@ -903,7 +903,7 @@ internal partial class Module1
             DrawHorizontalDesc(graph, i, value, labelX, labelY);
         }
 
-        double markerX = (float)((middleFrequency - graph->rangelower) * scaleX + graph->margin_left);
+        double markerX = (middleFrequency - graph->rangelower) * scaleX + graph->margin_left;
         graph->marker = AllocateDoubles(4);
         DrawMarker(graph, markerX, graph->margin_top, markerX, graph->height - graph->margin_bottom);
 

@@ -115,7 +115,7 @@ public unsafe class GraphTests
             Module1.CalculateLogGraph(&graph, x, py, 5, 2000);
         }
         Assert.Equal(20, graph.grid_h_count);
-        double markerX = (float)((2000 - 900) * graph.scale1 + 60);
+        double markerX = (2000 - 900) * graph.scale1 + 60;
         AssertLine(graph.marker, markerX, 40, markerX, 270);
         AssertDesc(graph.desc_y + 20 * 3, 1000, 10, 30);
     }
@@ -159,7 +159,7 @@ public unsafe class GraphTests
         Assert.Equal(0, graph.rangelower2);
         Assert.Equal(9, graph.grid_h_count);
         AssertDesc(graph.desc_y + 9 * 3, 0, 10, 230 + 40 * 0.8333333333333334);
-        double markerX = (float)((3000 - 900) * graph.scale1 + 60);
+        double markerX = (3000 - 900) * graph.scale1 + 60;
         AssertLine(graph.marker, markerX, 40, markerX, 270);
     }
 
