@@ -1,4 +1,4 @@
-/* Stand-in for kernel32.dll's Sleep, the one kernel32 function the program's jobs call. */
+/* Stand-in for kernel32.dll's Sleep, the one kernel32 function the program calls. */
 #include <unistd.h>
 
 void Sleep(unsigned milliseconds)

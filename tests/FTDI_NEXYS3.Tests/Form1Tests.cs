@@ -8,7 +8,7 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// The window's jobs through Form1 as Module1.main creates it, with the stand-in board of stubs/
+/// The window's work through Form1 as Module1.main creates it, with the stand-in board of stubs/
 /// reading the data file that each test writes.
 /// </summary>
 public unsafe class Form1Tests

@@ -1,8 +1,8 @@
 using Xunit;
 
 /// <summary>
-/// The graph job: each Calculate* kind on a 600 x 300 box, checked against the worked examples in
-/// src/graph.cs, then the rules they rest on.
+/// Each Calculate* kind on a 600 x 300 box, checked against the worked examples in src/graph.cs,
+/// then the rules they rest on.
 /// </summary>
 public unsafe class GraphTests
 {
